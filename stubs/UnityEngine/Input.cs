@@ -69,6 +69,13 @@ namespace UnityEngine.InputSystem
             }
         }
 
-        internal static void Sifirla() { while (kuyruk.TryDequeue(out _)) { } bekleSon = 0; basili = null; birakYer = null; }
+        internal static void Sifirla()
+        {
+            while (kuyruk.TryDequeue(out _)) { }
+            bekleSon = 0; basili = null; birakYer = null;
+            var kb = Keyboard.current;
+            foreach (var b in new ButtonControl[] { kb.dKey, kb.aKey, kb.rightArrowKey, kb.leftArrowKey, Mouse.current.leftButton })
+            { b.basKare = b.birakKare = -1; b.isPressed = false; }
+        }
     }
 }
