@@ -113,11 +113,12 @@ namespace Ornek
                 ? new[] { ("Teker_O", 0f, oz), ("Teker_A", 0f, -oz) }
                 : new[] { ("Teker_OL", -ox, oz), ("Teker_OR", ox, oz), ("Teker_AL", -ox, -oz), ("Teker_AR", ox, -oz) })
                 Parca(k, ad, PrimitiveType.Cylinder, new Vector3(x, r, z), tekerBoy, M("Lastik"), ekseneDon);
-            float fx = motor ? 0f : g / 2f - 0.3f;
-            foreach (float s in motor ? new[] { 0f } : new[] { -1f, 1f })
+            // Lambalar küre: sık noktaları AracSablon'un ızgarasında tek bölge olur.
+            float lx = motor ? 0.28f : g / 2f - 0.3f;
+            foreach (float s in new[] { -1f, 1f })
             {
-                Parca(k, "Far", PrimitiveType.Cube, new Vector3(s * fx, r + 0.4f, u / 2f), new Vector3(0.25f, 0.12f, 0.05f), Isik("Far", new Color(1f, 0.95f, 0.8f)));
-                Parca(k, "Stop", PrimitiveType.Cube, new Vector3(s * (motor ? 0.25f : g / 2f - 0.25f), r + 0.5f, -u / 2f), new Vector3(0.3f, 0.12f, 0.05f), Isik("Stop", new Color(1f, 0f, 0f)));
+                Parca(k, "Far", PrimitiveType.Sphere, new Vector3(s * lx, r + 0.4f, u / 2f), new Vector3(0.22f, 0.12f, 0.06f), Isik("Far", new Color(1f, 0.95f, 0.8f)));
+                Parca(k, "Stop", PrimitiveType.Sphere, new Vector3(s * lx, r + 0.5f, -u / 2f), new Vector3(0.22f, 0.12f, 0.06f), Isik("Stop", new Color(1f, 0f, 0f)));
             }
             return k.gameObject;
         }
