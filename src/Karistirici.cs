@@ -66,9 +66,9 @@ namespace Cevirme
         static float Kirp(float x)
         {
             float a = Mathf.Abs(x);
-            // Above 0.9, tanh squeezes the excess into 0.9–1.0, so output never reaches 1; the
-            // slope is 1 at the joint.
-            return a < 0.9f ? x : Mathf.Sign(x) * (0.9f + 0.1f * (float)Math.Tanh((a - 0.9f) / 0.1f));
+            // Above 0.9, tanh squeezes the excess into 0.9–1.0; the slope is 1 at the joint. In
+            // float the sum rounds to 1 for a loud input, so it is held just under 1.
+            return a < 0.9f ? x : Mathf.Sign(x) * Mathf.Min(0.9f + 0.1f * (float)Math.Tanh((a - 0.9f) / 0.1f), 0.99999994f);
         }
 
         void OnAudioFilterRead(float[] d, int kanal)

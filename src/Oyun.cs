@@ -390,6 +390,8 @@ namespace Cevirme
                 }
                 rnd = Mulberry(h);
             }
+            // Both sources can give exactly 1, which would index past the last letter.
+            var r0 = rnd; rnd = () => Mathf.Min(r0(), 0.99999994f);
             // Province 01–81, four letters from PLAKA_HARF and a number 01–99. For example rnd 0.5
             // gives province 41.
             string il = (1 + Mathf.FloorToInt(rnd() * 81f)).ToString("00");
