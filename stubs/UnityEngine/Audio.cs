@@ -131,7 +131,7 @@ namespace UnityEngine
 
         public static bool Render(NativeArray<float> buffer)
         {
-            if (!kayit) { Debug.LogError("AudioRenderer.Render is called while not recording."); return false; }
+            if (!kayit) return false;
             int kanal = (int)AudioSettings.speakerMode;
             var d = new float[buffer.Length];
             var dinleyici = Object.FindFirstObjectByType<AudioListener>();

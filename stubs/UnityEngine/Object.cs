@@ -29,8 +29,6 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
 
         public static void Destroy(Object o) { if (Canli(o)) EngineLoop.YokEt(o); }
-        public static void Destroy(Object o, float t) { if (Canli(o)) EngineLoop.Gecikmeli(o, t); }
-        public static void DestroyImmediate(Object o) { if (Canli(o)) o.Sil(); }
         public static void DontDestroyOnLoad(Object o) { }
 
         /// <summary>Destroys at once: the engine calls it at the end of the frame.</summary>
@@ -101,7 +99,6 @@ namespace UnityEngine
         internal readonly List<Component> bilesenler = new List<Component>();
         bool aktif = true;
         public int layer;
-        public string tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
@@ -168,6 +165,11 @@ namespace UnityEngine
         public Component GetComponent(Type t) => bilesenler.FirstOrDefault(t.IsInstanceOfType);
         public T[] GetComponents<T>() => bilesenler.OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool inactive = false) => GetComponentsInChildren<T>(inactive).FirstOrDefault();
+        public T GetComponentInParent<T>()
+        {
+            for (var t = transform; t; t = t.parent) { var c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
+            return default;
+        }
         public T[] GetComponentsInChildren<T>(bool inactive = false)
         {
             var l = new List<T>();
@@ -180,18 +182,13 @@ namespace UnityEngine
             l.AddRange(bilesenler.OfType<T>());
             foreach (var c in transform.cocuklar) c.gameObject.Topla(l, inactive);
         }
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t; t = t.parent) { var c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-            return default;
-        }
 
         public static GameObject Find(string ad)
             => EngineLoop.Nesneler.FirstOrDefault(g => g && g.name == ad && !g.Varlik && g.activeInHierarchy);
 
         internal GameObject Klonla(Dictionary<Object, Object> harita)
         {
-            var y = new GameObject(true) { name = name, layer = layer, tag = tag, aktif = aktif };
+            var y = new GameObject(true) { name = name, layer = layer, aktif = aktif };
             harita[this] = y;
             foreach (var c in bilesenler)
             {
@@ -222,15 +219,14 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public override string name { get => gameObject.name; set => gameObject.name = value; }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type t) => gameObject.GetComponent(t);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool inactive = false) => gameObject.GetComponentInChildren<T>(inactive);
-        public T[] GetComponentsInChildren<T>(bool inactive = false) => gameObject.GetComponentsInChildren<T>(inactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
+        public T[] GetComponentsInChildren<T>(bool inactive = false) => gameObject.GetComponentsInChildren<T>(inactive);
 
         /// <summary>A copy of this component for a cloned object: fields copied, assets shared.</summary>
         internal virtual Component Klonla(GameObject g)
@@ -304,9 +300,7 @@ namespace UnityEngine
             c.Ilerle();
             return c;
         }
-        public void StopCoroutine(Coroutine c) { if (c != null) { c.bitti = true; eslemeler.Remove(c); } }
         public void StopAllCoroutines() { foreach (var c in eslemeler.ToArray()) c.bitti = true; eslemeler.Clear(); }
-        public static void print(object o) => Debug.Log(o);
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

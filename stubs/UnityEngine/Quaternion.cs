@@ -23,29 +23,6 @@ namespace UnityEngine
             AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
         public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
 
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                // The rotation matrix of Ry*Rx*Rz: m12 = -sin x, m10/m11 = cos x (sin z, cos z), m02/m22 = cos x (sin y, cos y).
-                double xx = x * x, yy = y * y, zz = z * z;
-                double m12 = 2.0 * (y * z - w * x), m02 = 2.0 * (x * z + w * y), m22 = 1.0 - 2.0 * (xx + yy);
-                double m10 = 2.0 * (x * y + w * z), m11 = 1.0 - 2.0 * (xx + zz);
-                double m00 = 1.0 - 2.0 * (yy + zz), m20 = 2.0 * (x * z - w * y);
-                double cx = Math.Sqrt(m10 * m10 + m11 * m11), ex = Math.Atan2(-m12, cx), ey, ez;
-                if (cx > 5e-4) { ey = Math.Atan2(m02, m22); ez = Math.Atan2(m10, m11); }
-                else { ex = Math.Sign(-m12) * Math.PI / 2; ey = Math.Atan2(-m20, m00); ez = 0.0; }  // x at +-90 (within 0.03°): z is folded into y
-                return new Vector3(Deg360(ex), Deg360(ey), Deg360(ez));
-            }
-            set { this = Euler(value); }
-        }
-        static float Deg360(double r)
-        {
-            double d = r * 180.0 / Math.PI % 360.0;
-            float f = (float)(d < 0 ? d + 360.0 : d + 0.0);
-            return f >= 360f ? 0f : f;
-        }
-
         // right = Cross(up, forward); the rotation's z axis is forward.
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {

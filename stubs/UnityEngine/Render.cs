@@ -306,7 +306,6 @@ namespace UnityEngine
         internal void Doldur(Color32 c) { for (int i = 0; i < px.Length; i++) px[i] = c; }
 
         public void SetPixels32(Color32[] c) => Array.Copy(c, px, Math.Min(c.Length, px.Length));
-        public Color32[] GetPixels32() => (Color32[])px.Clone();
         public void Apply() { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
 

@@ -21,17 +21,11 @@ namespace UnityEngine
         public Vector3 localPosition { get => lp; set => lp = value; }
         public Quaternion localRotation { get => lr; set => lr = value; }
         public Vector3 localScale { get => ls; set => ls = value; }
-        public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
 
         public Transform parent { get => ust; set => SetParent(value, true); }
-        public Transform root => ust ? ust.root : this;
-        public int childCount => cocuklar.Count;
-        public Transform GetChild(int i) => cocuklar[i];
         public IEnumerator GetEnumerator() => cocuklar.ToArray().GetEnumerator();
         public Transform Find(string ad) => cocuklar.Find(c => c.name == ad);
         public bool IsChildOf(Transform t) { for (var x = this; x != null; x = x.ust) if (x == t) return true; return false; }
-        public int GetSiblingIndex() => ust ? ust.cocuklar.IndexOf(this) : 0;
-        public void SetAsLastSibling() { if (ust) { ust.cocuklar.Remove(this); ust.cocuklar.Add(this); } }
 
         public Matrix4x4 localToWorldMatrix
             => ust ? ust.localToWorldMatrix * Matrix4x4.TRS(lp, lr, ls) : Matrix4x4.TRS(lp, lr, ls);
@@ -47,7 +41,6 @@ namespace UnityEngine
             get => ust ? ust.rotation * lr : lr;
             set => lr = ust ? Quaternion.Inverse(ust.rotation) * value : value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => ust ? Vector3.Scale(ust.lossyScale, ls) : ls;
 
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
@@ -73,13 +66,6 @@ namespace UnityEngine
         static float Bol(float a, float b) => b == 0f ? 0f : a / b;
 
         public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
-        public void SetLocalPositionAndRotation(Vector3 p, Quaternion r) { lp = p; lr = r; }
-        public void LookAt(Vector3 hedef) => LookAt(hedef, Vector3.up);
-        public void LookAt(Vector3 hedef, Vector3 yukari) { var d = hedef - position; if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, yukari); }
-        public void LookAt(Transform hedef) => LookAt(hedef.position);
-        public void Rotate(Vector3 euler) => lr = lr * Quaternion.Euler(euler);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-        public void Translate(Vector3 d) => position += rotation * d;
 
         public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
         public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
@@ -87,6 +73,5 @@ namespace UnityEngine
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
         public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         public Vector3 TransformVector(Vector3 v) => localToWorldMatrix.MultiplyVector(v);
-        public Vector3 InverseTransformVector(Vector3 v) => worldToLocalMatrix.MultiplyVector(v);
     }
 }
