@@ -43,15 +43,10 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
             => Instantiate(original, position, rotation, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            var k = Kopyala(original, null, false);
-            var t = k is GameObject g ? g.transform : ((Component)k).transform;
-            t.position = position; t.rotation = rotation;
-            if (parent) t.SetParent(parent, true);
-            return (T)k;
-        }
+            => (T)Kopyala(original, parent, true, (position, rotation));
 
-        static Object Kopyala(Object o, Transform parent, bool stays)
+        /// <summary>The copy, placed (at a given world pose, if any) before its Awake, as in Unity.</summary>
+        static Object Kopyala(Object o, Transform parent, bool stays, (Vector3 p, Quaternion r)? poz = null)
         {
             if (!Canli(o)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject kaynak = o as GameObject ?? (o as Component)?.gameObject;
@@ -60,7 +55,12 @@ namespace UnityEngine
             var yeni = kaynak.Klonla(harita);
             yeni.name = kaynak.name + "(Clone)";
             var tr = yeni.transform;
-            if (parent)
+            if (poz.HasValue)
+            {
+                tr.localPosition = poz.Value.p; tr.localRotation = poz.Value.r;
+                if (parent) tr.SetParent(parent, true);
+            }
+            else if (parent)
             {
                 if (stays)
                 {
