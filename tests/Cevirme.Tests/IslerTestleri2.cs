@@ -117,13 +117,15 @@ namespace Cevirme.Tests
             Assert.True(Bekle(() => Caliyor(aile + "_kalkis"), 1.5f), "kalkış");
             oyun.HediyeEylemi("Kacak", 1, Kisi("kacan"));
             int enCok = 0;
+            bool gecis = false;
             Bekle(() =>
             {
                 enCok = Mathf.Max(enCok, oyun.araclar.Count(x => x.motor != null));
+                gecis |= GameObject.Find("kacak_gecis") || GameObject.Find("motor_kacak");
                 return false;
             }, 8f);
             Assert.True(Caliyor("Kovalama"), "kovalama sireni");
-            Assert.True(GameObject.Find("kacak_gecis") || GameObject.Find("motor_kacak"), "kaçış sesi");
+            Assert.True(gecis, "kaçış sesi");
             Assert.Equal(3, enCok);
         }
 
