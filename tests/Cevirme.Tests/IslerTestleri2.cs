@@ -170,7 +170,6 @@ namespace Cevirme.Tests
             // Test sürecinin komut satırında -otomatik yok: Oyun.Kur'un eklediği gibi eklenir; bayraksız (varsayılan) yol koşar.
             Assert.False(OtoTest.Istendi);
             string cekim = Path.Combine(Application.persistentDataPath, "otomatik", "02_kontrol_karti.png");
-            File.Delete(cekim);
             var satirlar = new List<string>();
             Application.LogCallback dinle = (m, iz, tur) => satirlar.Add(m);
             Application.logMessageReceived += dinle;

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Runtime.CompilerServices;
 using Cevirme;
 using UnityEngine;
 using Xunit;
@@ -7,6 +9,22 @@ using Xunit;
 
 namespace Cevirme.Tests
 {
+    static class VeriKlasoru
+    {
+        /// <summary>
+        /// Testler oyunun veri klasörünü (geçici klasörde "cevirme": PlayerPrefs, otomatik çekimler)
+        /// oyuncuyla paylaşmaz: her test süreci ilk açılıştaki gibi boş bir geçici klasörle başlar,
+        /// süreç bitince klasör silinir.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void Ayir()
+        {
+            string klasor = Directory.CreateTempSubdirectory("cevirme-test-").FullName;
+            Environment.SetEnvironmentVariable("TMPDIR", klasor);
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Directory.Delete(klasor, true);
+        }
+    }
+
     /// <summary>
     /// Her test sahneyi ornek'in kurduğu gibi baştan yükler (aynı yer tutucu modeller) ve oyunu
     /// Unity'nin başlattığı yoldan başlatır; kareler elle ilerletilir.
