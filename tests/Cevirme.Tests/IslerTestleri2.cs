@@ -121,7 +121,7 @@ namespace Cevirme.Tests
             Bekle(() =>
             {
                 enCok = Mathf.Max(enCok, oyun.araclar.Count(x => x.motor != null));
-                gecis |= GameObject.Find("kacak_gecis") || GameObject.Find("motor_kacak");
+                gecis |= Object.FindObjectsByType<AudioSource>(FindObjectsSortMode.None).Any(s => s.name.EndsWith("_gecis") || s.name == "motor_kacak");
                 return false;
             }, 8f);
             Assert.True(Caliyor("Kovalama"), "kovalama sireni");
