@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: the Input System's keyboard and mouse, fed a line at a time
-// (tus d|a|sag|sol, tikla X Y, kaydir X1 Y1 X2 Y2, bekle S, cik).
+// (tus d|a|sag|sol, tikla X Y, kaydir X1 Y1 X2 Y2, bekle S, cik); other lines go to the host.
+using System;
 using System.Collections.Concurrent;
 using System.Globalization;
 
@@ -43,6 +44,9 @@ namespace UnityEngine.InputSystem
         static KeyControl basili;
         static Vector2? birakYer;
 
+        /// <summary>The host's own lines, in their turn on the frame: true when the host took the line.</summary>
+        public static Func<string[], bool> KonakSatiri;
+
         public static void Ekle(string satir) => kuyruk.Enqueue(satir);
 
         internal static void Kare()
@@ -52,7 +56,7 @@ namespace UnityEngine.InputSystem
             if (birakYer.HasValue) { fare.position.deger = birakYer.Value; fare.leftButton.Birak(); birakYer = null; return; }
             while (Time.time >= bekleSon && kuyruk.TryDequeue(out var satir))
             {
-                var p = satir.Trim().Split(' ', System.StringSplitOptions.RemoveEmptyEntries);
+                var p = satir.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
                 if (p.Length == 0) continue;
                 float F(int i) => float.Parse(p[i], CultureInfo.InvariantCulture);
                 switch (p[0])
@@ -64,7 +68,7 @@ namespace UnityEngine.InputSystem
                         basili.Bas(); return;
                     case "tikla": fare.position.deger = new Vector2(F(1), F(2)); fare.leftButton.Bas(); birakYer = fare.position.deger; return;
                     case "kaydir": fare.position.deger = new Vector2(F(1), F(2)); fare.leftButton.Bas(); birakYer = new Vector2(F(3), F(4)); return;
-                    default: Debug.LogWarning("girdi anlaşılmadı: " + satir); continue;
+                    default: if (KonakSatiri == null || !KonakSatiri(p)) Debug.LogWarning("girdi anlaşılmadı: " + satir); continue;
                 }
             }
         }
