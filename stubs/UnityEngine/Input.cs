@@ -56,7 +56,7 @@ namespace UnityEngine.InputSystem
             if (birakYer.HasValue) { fare.position.deger = birakYer.Value; fare.leftButton.Birak(); birakYer = null; return; }
             while (Time.time >= bekleSon && kuyruk.TryDequeue(out var satir))
             {
-                var p = satir.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                var p = satir.Trim().Split(' ', System.StringSplitOptions.RemoveEmptyEntries);
                 if (p.Length == 0) continue;
                 float F(int i) => float.Parse(p[i], CultureInfo.InvariantCulture);
                 switch (p[0])
