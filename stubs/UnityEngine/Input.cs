@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
+using System.Linq;
 
 namespace UnityEngine.InputSystem
 {
@@ -59,6 +60,10 @@ namespace UnityEngine.InputSystem
                 var p = satir.Trim().Split(' ', System.StringSplitOptions.RemoveEmptyEntries);
                 if (p.Length == 0) continue;
                 float F(int i) => float.Parse(p[i], CultureInfo.InvariantCulture);
+                int gerek = p[0] switch { "tus" or "bekle" => 1, "tikla" => 2, "kaydir" => 4, _ => 0 };
+                if (p.Length <= gerek || (p[0] == "tus" ? !(p[1] is "d" or "a" or "sag" or "sol") : !p.Skip(1).Take(gerek).All(s =>
+                    float.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _))))
+                { Debug.LogWarning("girdi anlaşılmadı: " + satir); continue; }
                 switch (p[0])
                 {
                     case "bekle": bekleSon = Time.time + F(1); continue;
