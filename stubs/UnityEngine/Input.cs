@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
-using System.Linq;
 
 namespace UnityEngine.InputSystem
 {
@@ -59,20 +58,21 @@ namespace UnityEngine.InputSystem
             {
                 var p = satir.Trim().Split(' ', System.StringSplitOptions.RemoveEmptyEntries);
                 if (p.Length == 0) continue;
-                float F(int i) => float.Parse(p[i], CultureInfo.InvariantCulture);
-                int gerek = p[0] switch { "tus" or "bekle" => 1, "tikla" => 2, "kaydir" => 4, _ => 0 };
-                if (p.Length <= gerek || (p[0] == "tus" ? !(p[1] is "d" or "a" or "sag" or "sol") : !p.Skip(1).Take(gerek).All(s =>
-                    float.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _))))
-                { Debug.LogWarning("girdi anlaşılmadı: " + satir); continue; }
+                // The numbers a line needs, read once; a line short of them, or with a bad number or key, isn't understood.
+                int gerek = p[0] switch { "bekle" => 1, "tikla" => 2, "kaydir" => 4, _ => 0 };
+                var n = new float[gerek + 1];
+                bool tamam = p.Length > gerek && (p[0] != "tus" || p.Length > 1 && p[1] is "d" or "a" or "sag" or "sol");
+                for (int i = 1; tamam && i <= gerek; i++) tamam = float.TryParse(p[i], CultureInfo.InvariantCulture, out n[i]);
+                if (!tamam) { Debug.LogWarning("girdi anlaşılmadı: " + satir); continue; }
                 switch (p[0])
                 {
-                    case "bekle": bekleSon = Time.time + F(1); continue;
+                    case "bekle": bekleSon = Time.time + n[1]; continue;
                     case "cik": Application.Quit(); return;
                     case "tus":
                         basili = p[1] == "d" ? kb.dKey : p[1] == "a" ? kb.aKey : p[1] == "sag" ? kb.rightArrowKey : kb.leftArrowKey;
                         basili.Bas(); return;
-                    case "tikla": fare.position.deger = new Vector2(F(1), F(2)); fare.leftButton.Bas(); birakYer = fare.position.deger; return;
-                    case "kaydir": fare.position.deger = new Vector2(F(1), F(2)); fare.leftButton.Bas(); birakYer = new Vector2(F(3), F(4)); return;
+                    case "tikla": fare.position.deger = new Vector2(n[1], n[2]); fare.leftButton.Bas(); birakYer = fare.position.deger; return;
+                    case "kaydir": fare.position.deger = new Vector2(n[1], n[2]); fare.leftButton.Bas(); birakYer = new Vector2(n[3], n[4]); return;
                     default: if (KonakSatiri == null || !KonakSatiri(p)) Debug.LogWarning("girdi anlaşılmadı: " + satir); continue;
                 }
             }
