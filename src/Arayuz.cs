@@ -138,7 +138,7 @@ namespace Cevirme
 
         private void Update()
         {
-            foreach (var g in new[] { damga, cezaTL, afis, bildirim }) Sol(g);
+            Sol(damga); Sol(cezaTL); Sol(afis); Sol(bildirim);
             // Coşku saniyede 0,03 söner; tam coşku yarım dakikada biter.
             cosku = Mathf.Max(0f, cosku - Time.deltaTime * 0.03f);
             oyun.Cosku(cosku);
