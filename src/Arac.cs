@@ -246,6 +246,7 @@ namespace Cevirme
                     mpb.SetColor("_BaseColor", new Color(0.012f, 0.012f, 0.016f, 0.85f));
                     r.SetPropertyBlock(mpb, s);
                 }
+            float farGuc = farEmis.maxColorComponent;
             foreach (var (r, s) in farY)
             {
                 r.GetPropertyBlock(mpb, s);
@@ -253,12 +254,12 @@ namespace Cevirme
                 {
                     mpb.SetColor("_BaseColor", K.Hex(0x8FD0FF, 1));
                     mpb.SetFloat("_FarDesen", 0);
-                    farEmis = K.Hex(0x2F8FFF, 1) * farEmis.maxColorComponent * 1.6f;
+                    farEmis = K.Hex(0x2F8FFF, 1) * farGuc * 1.6f;
                 }
                 else if (modifiye)
                 {
                     mpb.SetColor("_BaseColor", K.Hex(0xE6F6FF, 1));
-                    farEmis = K.Hex(0x8FD4FF, 1) * farEmis.maxColorComponent * 1.4f;
+                    farEmis = K.Hex(0x8FD4FF, 1) * farGuc * 1.4f;
                 }
                 if (tekFar)
                 {

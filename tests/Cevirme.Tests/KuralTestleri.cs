@@ -290,6 +290,15 @@ namespace Cevirme.Tests
                 Assert.All(s.stoplar, p => Assert.InRange(p.z, -yari - 0.01f, -yari + 0.01f));
                 Assert.Equal(moto ? 2 : 4, a.tekerler.Count);
                 Assert.All(a.tekerler, t => Assert.True(Vector3.Dot(AracSablon.TekerEkseni(t, a.fbx), Vector3.right) > 0.999f, tip + " " + t.name));
+                if (tip != "tofas") continue;
+                // Spor farın mavisi her far yuvasında bir kez 1.6 kat: yuvalar ışığı katlamaz.
+                a.Far(1f);
+                var blok = new MaterialPropertyBlock();
+                foreach (var r in a.fbx.GetComponentsInChildren<Renderer>().Where(r => r.name == "Far"))
+                {
+                    r.GetPropertyBlock(blok, 0);
+                    Assert.Equal(1.6f, blok.GetColor("_EmissionColor").maxColorComponent, 3);
+                }
             }
         }
     }
