@@ -110,7 +110,7 @@ namespace Cevirme
                 kol.SetParent(et, true);
                 // Dolap tepesi: kol dışındaki parçaların en yüksek noktası
                 float doTepe = 0f;
-                foreach (Renderer rr in (kol.parent).GetComponentsInChildren<Renderer>())
+                foreach (Renderer rr in et.parent.GetComponentsInChildren<Renderer>())
                     if (!rr.transform.IsChildOf(et)) doTepe = Mathf.Max(doTepe, rr.bounds.max.y);
                 if (doTepe <= 0f) doTepe = 1f;
                 float kY = koz.center.y;

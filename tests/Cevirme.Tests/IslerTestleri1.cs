@@ -47,6 +47,13 @@ namespace Cevirme.Tests
             // Isınma araçları üç kare sonra silinir: sahnede yalnız kuyruk kalır.
             Bekle(0.1f);
             Assert.Equal(oyun.araclar.Count, Nesne.FindObjectsByType<Arac>(FindObjectsSortMode.None).Length);
+            // Kol eksenine taşındıktan sonra dolap üstü kolun dışındaki parçalardan ölçülür (yer tutucu dolap 1.1 m).
+            string bariyer = null;
+            Application.LogCallback dinle = (m, iz, tur) => { if (m.StartsWith("DRAVOLIN bariyer")) bariyer = m; };
+            Application.logMessageReceived += dinle;
+            try { EngineLoop.Sifirla(); Ornek.OrnekSahne.Kur(); EngineLoop.SahneYuklendi(typeof(Oyun).Assembly); }
+            finally { Application.logMessageReceived -= dinle; }
+            Assert.StartsWith("DRAVOLIN bariyer: dolap üstü 1.10 m", bariyer);
         }
 
         [Fact]
