@@ -60,7 +60,7 @@ namespace Cevirme
         /// <summary>
         /// The first special car comes after 6–10 ordinary cars.
         /// </summary>
-        private int ozelGeri = 6 + UnityEngine.Random.Range(0, 5);
+        private int ozelGeri;
         private List<string> sonKalemler = new List<string>();
 
         /// <summary>Bu tipler her zaman modifiyeli çıkar.</summary>
@@ -251,6 +251,8 @@ namespace Cevirme
         private void Kur()
         {
             Ornek = this;
+            // Unity bileşen kurucusunda Random'a izin vermez; ilk özel araç sayacı burada kurulur.
+            ozelGeri = 6 + Random.Range(0, 5);
             QualitySettings.vSyncCount = 1; Application.targetFrameRate = -1;
             Kamera = GameObject.Find("Oyun_Kamerasi").GetComponent<Camera>();
             // Sahnede tek AudioListener olmalı; yoksa kameraya eklenir.
