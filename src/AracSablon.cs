@@ -365,6 +365,8 @@ public class AracSablon
 			Dictionary<int, int[]> diger = new Dictionary<int, int[]>();
 			foreach (var (filtre, i, mx) in grp)
 			{
+				// A shared mesh is split once: the first filter of each submesh decides it.
+				if (diger.ContainsKey(i)) continue;
 				int[] t = m.GetTriangles(i);
 				List<int> kaldi = new List<int>();
 				for (int j = 0; j + 2 < t.Length; j += 3)
