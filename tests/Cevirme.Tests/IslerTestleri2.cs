@@ -25,7 +25,7 @@ namespace Cevirme.Tests
             Bekle(3f);
             Assert.DoesNotContain(oyun.araclar, a => a.cakti);
             Arayuz.Ornek.TestOlay(new KKOlay { Tur = "like", Adet = 100, Kisi = Kisi("begenen") });
-            Assert.True(Bekle(() => oyun.araclar.Count(a => a.cakNow) >= 2, 3f));
+            Assert.True(Bekle(() => oyun.araclar.Count(a => a.cakti) >= 2 && oyun.araclar.Any(a => a.cakNow), 3f));
             var c = oyun.araclar.First(a => a.cakti);
             Assert.True(Bekle(() => !c.cakti, 2.5f), "çakma kısa değil");
         }
