@@ -6,7 +6,7 @@ namespace Cevirme
 {
     public static class K
     {
-        /// <summary>BIYOLOJI sagcil (+x sag, +y yukari, +z ileri): Unity solcul.
+        /// <summary>WEB sagcil (+x sag, +y yukari, +z ileri): Unity solcul.
         /// x kalir, z isaret degistirir (ayna). Tersi de odur.</summary>
         public static Vector3 W(float x, float y, float z) { return new Vector3(x, y, -z); }
         /// <summary>
@@ -15,7 +15,7 @@ namespace Cevirme
         /// </summary>
         public static Vector3 W(Vector3 web) { return new Vector3(web.x, web.y, -web.z); }
 
-        /// <summary>BIYOLOJI acisi: pozitif sola donme. Unity'de dikey eksen yukari (+y),
+        /// <summary>WEB acisi: pozitif sola donme. Unity'de dikey eksen yukari (+y),
         /// dolayisiyla saat yonunun tersi; hepsi bununla cevrilir, tek sigortadir.</summary>
         public static Quaternion Yaw(float a) { return Quaternion.Euler(0f, -a * Mathf.Rad2Deg, 0f); }
 
@@ -198,8 +198,8 @@ namespace Cevirme
         public Color renk;
         public float guc = 1f;
 
-        /// <summary>webYer: BIYOLOJI konumu;
-        /// yerel konumlarda BIYOLOJI koordinati dogrudan girilir</summary>
+        /// <summary>webYer: WEB konumu;
+        /// yerel konumlarda WEB koordinati dogrudan girilir</summary>
         public YerIzi(Transform ust, Vector3 webYer, float gen, float boy, Color renk,
             string malz = "Yansima", bool yerel = false)
         {
