@@ -289,7 +289,7 @@ namespace Cevirme
                                 Vector3 W = kok.TransformPoint(new Vector3(Mathf.Lerp(kutu.min.x, kutu.max.x, x), kutu.center.y, Mathf.Lerp(kutu.min.z, kutu.max.z, w)));
                                 // This holds when world z is within 0.06 of -0.6. kesX stays at
                                 // -99 if no sample ever reaches that line.
-                                if (Mathf.Abs(-W.z - 0.6f) < 0.06f) kesX = Mathf.Max(kesX, W.x);
+                                if (Mathf.Abs(-W.z - YOL.bariyerZ) < 0.06f) kesX = Mathf.Max(kesX, W.x);
                             }
                         // Three shots are taken, at 1.2 s, 2.5 s and 3.8 s into the turn.
                         if (bz < 3 && Time.realtimeSinceStartup - bas > 1.2f + bz * 1.3f) { Cek($"D_{r}_{a.tip}_{bz}"); bz++; }

@@ -284,7 +284,7 @@ namespace Cevirme
             for (int i = 0; i < 4; i++) KuyrugaEkle(null);
             // Places the starting queue directly, nose to tail. Example with 4.5 m cars: the first
             // at -5.9; the next at min(-12.9, -5.9 - 2.25 - 2.2 - 2.25 = -12.6) = -12.9.
-            for (int i = 0; i < araclar.Count; i++) { var a = araclar[i]; if (i == 0) a.z = Mathf.Min(-4.9f - DUR_GERI, DurHedef(a)); else { var on = araclar[i - 1]; a.z = Mathf.Min(on.z - 7f, on.z - on.uzunluk / 2 - 2.2f - a.uzunluk / 2); } a.Uygula(); }
+            for (int i = 0; i < araclar.Count; i++) { var a = araclar[i]; if (i == 0) a.z = Mathf.Min(-4.9f - DUR_GERI, DurHedef(a)); else { var on = araclar[i - 1]; a.z = Mathf.Min(on.z - 7f, on.z - on.uzunluk / 2 - YOL.aramesafe - a.uzunluk / 2); } a.Uygula(); }
         }
 
         // ---------------- son işlem ----------------
@@ -311,7 +311,7 @@ namespace Cevirme
                 a.tekFar = i % 3 == 0; a.koyuCam = i % 2 == 0;
                 // Laid out five per row, 2.6 m apart, rows 6 m deep; i only advances for cars
                 // actually built.
-                a.Kur(SIYAH_TIPLER.Contains(tip)); a.x = 0 + (i % 5 - 2) * 2.6f; a.z = -4 - (i / 5) * 6; a.Uygula(); liste.Add(a); i++;
+                a.Kur(SIYAH_TIPLER.Contains(tip)); a.x = YOL.kontrolX + (i % 5 - 2) * 2.6f; a.z = -4 - (i / 5) * 6; a.Uygula(); liste.Add(a); i++;
             }
             StartCoroutine(IsitSil(liste));
         }
@@ -433,7 +433,7 @@ namespace Cevirme
             var renk = K.Hex(K.Sec(RENKLER), 1f);
             var a = Arac.Yap(tip, kisi, PlakaUret(kisi), renk, ozel, hediye);
             if (!a) return null;
-            a.x = 0f;
+            a.x = YOL.kontrolX;
             a.z = -60f;
             // A forced type, used for fleeing cars, gets no check items and is always clean.
             if (zorlaTip != null) { a.kontrol.Clear(); a.temiz = true; }
@@ -484,7 +484,7 @@ namespace Cevirme
             float arkaZ = a.z + c * a.dingilZr;
             // Lateral offset of the front axle from the penalty lane centre at x = -3.7. Heading
             // is steered proportionally to it, limited to ±1 rad.
-            float sapma = a.x + s * (a.dingilZr + a.dingilL) + 3.7f;
+            float sapma = a.x + s * (a.dingilZr + a.dingilL) - YOL.acikX;
             float hedefYon = -Mathf.Clamp(0.7f * sapma, -1f, 1f);
             // Steering angle is limited to ±0.6 rad and slews at no more than 1.2 rad/s. The car
             // only changes speed once the wheel is within 0.1 rad of target after 0.35 s, or after
@@ -495,7 +495,7 @@ namespace Cevirme
             bool hazir = a.dumenT > 0.35f && Mathf.Abs(a.dumen - hedefDumen) < 0.1f || a.dumenT > 1f;
             // 2.2 m/s while turning or more than 0.4 m off the lane, 5 m/s when lined up. When
             // yielding, the target is zero and braking is 8 m/s² instead of 3.
-            float hedefHiz = yol ? 0f : Mathf.Abs(yon) > 0.12f || Mathf.Abs(a.x + 3.7f) > 0.4f ? 2.2f : 5f;
+            float hedefHiz = yol ? 0f : Mathf.Abs(yon) > 0.12f || Mathf.Abs(a.x - YOL.acikX) > 0.4f ? 2.2f : 5f;
             if (hazir || yol)
                 a.hiz = a.hiz > hedefHiz ? Mathf.Max(hedefHiz, a.hiz - dt * (yol ? 8 : 3)) : Mathf.Min(hedefHiz, a.hiz + dt * 1.6f);
             // Kinematic bicycle model: yaw rate = speed / wheelbase * tan(steer). The car is
@@ -521,12 +521,12 @@ namespace Cevirme
             foreach (var a in araclar)
                 if ((a.durum == "ceza" || a.durum == "gecis") && Mathf.Abs(a.x) < 2.3f)
                     engel = Mathf.Min(engel, a.z - a.uzunluk / 2f);
-            float arka = -3.9f;
+            float arka = YOL.durZ;
             Arac onceki = null;
             int sira = 0;
             foreach (var a in Kuyruk())
             {
-                float bosluk = sira <= 1 ? 14f : 2.2f;
+                float bosluk = sira <= 1 ? YOL.siraMesafe : YOL.aramesafe;
                 // The first car stops at its stop mark or 14 m behind the rear of any fined or
                 // passing car still in the main lane (|x| < 2.3), whichever is further back. The
                 // second car also keeps 14 m; the rest keep 2.2 m.
@@ -631,7 +631,7 @@ namespace Cevirme
                     float fark = a.hedefZ - a.z;
                     // The front car creeps at most 3.2 m/s, the others 9 m/s, both in proportion
                     // to the remaining distance. Speed eases toward that target each frame.
-                    float hedefHiz = a == on ? Mathf.Max(0f, Mathf.Min(3.2f, fark * 1.1f)) : Mathf.Max(0f, Mathf.Min(9f, fark * 1.6f));
+                    float hedefHiz = a == on ? Mathf.Max(0f, Mathf.Min(YOL.yaklasmaHiz, fark * 1.1f)) : Mathf.Max(0f, Mathf.Min(9f, fark * 1.6f));
                     a.hiz += (hedefHiz - a.hiz) * Mathf.Min(1f, dt * (a == on ? 1.4f : 2.2f));
                     // Within 2 cm of the target, speed is capped by the remaining distance so the
                     // car never overshoots its mark.
@@ -671,7 +671,7 @@ namespace Cevirme
                     if (a.modifiye && Arac.EGZOZ_UC.ContainsKey(a.tip)) EgzozIsikKare(a, a.EgzozKare(dt));
                     // A fleeing car with no chaser sounds the checkpoint siren itself, once, as it
                     // passes 2 m beyond the stop line.
-                    if (!a.sirenCaldi && !a.kovalanan && a.z > -3.9f + 2f)
+                    if (!a.sirenCaldi && !a.kovalanan && a.z > YOL.durZ + 2f)
                     {
                         a.sirenCaldi = true;
                         EYLEM.sirenBitis = zaman + 4.5f;
@@ -686,7 +686,7 @@ namespace Cevirme
                     // A fined car yields only while still near the main lane (x > -1.65) and a
                     // fleeing car or the active chaser is within one car length plus 2 m behind
                     // it.
-                    bool yolVer = a.x > -3.7f + 2.05f && (araclar.Any(b => b.durum == "kacak" && b.z < a.z + a.uzunluk / 2f + b.uzunluk / 2f + 2f)
+                    bool yolVer = a.x > YOL.acikX + 2.05f && (araclar.Any(b => b.durum == "kacak" && b.z < a.z + a.uzunluk / 2f + b.uzunluk / 2f + 2f)
                         || kovalayan != null && kovalayan.aktif && kovalayan.z < a.z + a.uzunluk / 2f + kovalayan.uzunluk / 2f + 2f);
                     a.yolVeriyor = yolVer;
                     if (a.dingilVar) CezaSur(a, dt, yolVer);
@@ -695,7 +695,7 @@ namespace Cevirme
                         a.hiz = yolVer ? Mathf.Max(0f, a.hiz - dt * 8f) : Mathf.Min(5f, a.hiz + dt * 2f);
                         // Sideways speed scales with forward speed, so a stopped car never slides
                         // sideways. Its heading follows the velocity direction.
-                        float vx = yolVer ? 0f : (-3.7f - a.x) * Mathf.Min(1.6f, a.hiz * 0.55f);
+                        float vx = yolVer ? 0f : (YOL.acikX - a.x) * Mathf.Min(1.6f, a.hiz * 0.55f);
                         a.x += vx * dt;
                         a.z += a.hiz * dt;
                         float hedefRot = a.hiz > 0.05f ? Mathf.Atan2(vx, a.hiz) : 0f;
@@ -776,7 +776,7 @@ namespace Cevirme
             Arayuz.Ornek?.KartGizle(!onArac && zaman >= kartKapanis);
             // The barrier stays open while any passing car's rear has not yet cleared the barrier
             // at z 0.6 by 1.5 m.
-            S.bariyerHedef = araclar.Any(a => a.durum == "gecis" && a.z < 0.6f + a.uzunluk / 2f + 1.5f) ? 1.35f : 0f;
+            S.bariyerHedef = araclar.Any(a => a.durum == "gecis" && a.z < YOL.bariyerZ + a.uzunluk / 2f + 1.5f) ? 1.35f : 0f;
             S.Kare(zaman, dt, EYLEM.sirenBitis, Kamera);
             polisAnim?.Kare();
             HediyeKare(dt);
@@ -1265,7 +1265,7 @@ namespace Cevirme
             var a = AracYap(k, tip);
             if (!a) return;
             a.durum = "kacak";
-            a.x = -3.7f;
+            a.x = YOL.acikX;
             // Fleeing cars enter far behind in the penalty lane at 30 m/s, drifting ones at -150
             // and others at -190. Past z -105 they ask for the lane camera.
             a.z = YANLAYAN.Contains(a.tip) ? -150 : -190;
@@ -1335,7 +1335,7 @@ namespace Cevirme
             y.e = Mathf.Min(1f, y.t / 0.5f) * son;
             float faz = y.t / y.per * Mathf.PI * 2f + y.faz;
             float aci = y.aci * y.e * Mathf.Sin(faz);
-            a.x = -3.7f - 0.25f * y.e - 0.4f * y.e * Mathf.Cos(faz);
+            a.x = YOL.acikX - 0.25f * y.e - 0.4f * y.e * Mathf.Cos(faz);
             a.rotY = aci;
             a.rotZ = -aci * 0.07f;
             float oran = Mathf.Abs(aci) / y.aci;
@@ -1353,7 +1353,7 @@ namespace Cevirme
             }
             if (a.z > y.bitZ)
             {
-                a.x = -3.7f;
+                a.x = YOL.acikX;
                 a.rotY = 0f;
                 a.rotZ = 0f;
                 a.yanla = null;
@@ -1366,7 +1366,7 @@ namespace Cevirme
             var v = Varliklar.O;
             if (!v.polisArac) return;
             var c = new Kovalayan();
-            c.g = Instantiate(v.polisArac, K.W(-3.7f, 0f, -8f), K.ModelYaw(Mathf.PI));
+            c.g = Instantiate(v.polisArac, K.W(YOL.acikX, 0f, -8f), K.ModelYaw(Mathf.PI));
             c.g.name = "KovalayanPolis";
             K.ColliderSil(c.g);
             K.Golge(c.g, true, true);
@@ -1381,7 +1381,7 @@ namespace Cevirme
             c.pm = new Parlama(c.g.transform, PY(c.m, 0.25f), K.Hex(0x2050FF, 1f), 1.6f, 0.15f, true);
             float farZ = -(-8f + c.uzunluk / 2f + 0.05f);
             foreach (float dx in new[] { -0.62f, 0.62f })
-                new Parlama(c.g.transform, new Vector3(-3.7f + dx, 0.72f, farZ), Arac.FAR_RENK, 1.6f, 1f, true);
+                new Parlama(c.g.transform, new Vector3(YOL.acikX + dx, 0.72f, farZ), Arac.FAR_RENK, 1.6f, 1f, true);
             Sahne.O.BlobGolge(c.g.transform, 2f, 4.7f);
             K.Katman(c.g, 8);
             c.g.SetActive(false);
@@ -1393,7 +1393,7 @@ namespace Cevirme
             // Only one chase at a time. A fleeing car that gets none sounds the siren itself.
             if (c == null || c.aktif) return false;
             c.aktif = true;
-            c.x = -3.7f;
+            c.x = YOL.acikX;
             c.z = hedef.z - KOVALA_GERIDE;
             c.hiz = KOVALA_HIZ;
             c.durma = 0f;
@@ -1435,7 +1435,7 @@ namespace Cevirme
                     ? Mathf.Clamp((kovalayan.x - (plan == "serit" ? PLANLAR["serit"].poz.x : 0f)) / 6f, -0.5f, 0.5f)
                     : 0f);
             }
-            if (!c.gecti && c.z > -3.9f)
+            if (!c.gecti && c.z > YOL.durZ)
             {
                 c.gecti = true;
                 EYLEM.sirenBitis = zaman + 3f;
@@ -1457,7 +1457,7 @@ namespace Cevirme
             if (c == null || !c.aktif) return -1f;
             bool serit = plan == "serit";
             float x = serit ? PLANLAR["serit"].poz.x : 0f;
-            float z = serit ? PLANLAR["serit"].poz.z : -3.9f;
+            float z = serit ? PLANLAR["serit"].poz.z : YOL.durZ;
             return Mathf.Sqrt((c.x - x) * (c.x - x) + (c.z - z) * (c.z - z));
         }
         private bool TakipBaslat(Arac a)
@@ -1835,7 +1835,7 @@ namespace Cevirme
                     m.panH = m.kacis == "takip" ? 0f : Mathf.Clamp(a.x / 7f, -0.5f, 0.5f);
                     continue;
                 }
-                float uzak = Mathf.Sqrt(a.x * a.x + (a.z + 3.9f) * (a.z + 3.9f));
+                float uzak = Mathf.Sqrt(a.x * a.x + (a.z - YOL.durZ) * (a.z - YOL.durZ));
                 float olcek = m.kalkis ? 30 : a.durum == "kacak" ? 14 : 11;
                 // Gain falls as 1 / (1 + (d/s)²): half at d = s. s is 30 m on take-off, 14 m for a
                 // fleeing car and 11 m otherwise.
@@ -1877,7 +1877,7 @@ namespace Cevirme
             }
             // Music volume is 0 at 40 m behind the stop line and 1 at the line. Loudness is 0.9
             // with no reading, 1 above the 85 dB limit and 0.55 at or below it.
-            float yakin = Mathf.Clamp01(1f - (-3.9f - muzikArac.z) / 40f);
+            float yakin = Mathf.Clamp01(1f - (YOL.durZ - muzikArac.z) / 40f);
             float ses = muzikArac.sesDb < 0 ? 0.9f : muzikArac.sesDb > SES_SINIR ? 1f : 0.55f;
             Sesler.MuzikAyar(yakin, ses);
         }

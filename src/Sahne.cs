@@ -89,7 +89,7 @@ namespace Cevirme
             Duzlem("DurCizgisi", cizgi, 0f, 0.013f, -1.4f, 3.4f, 0.45f);
 
             // Bariyer — kol menteşesinin çevresinde döner
-            GameObject bar = Koy(var.bariyer, 2.4f, 0.6f, Mathf.PI);
+            GameObject bar = Koy(var.bariyer, 2.4f, YOL.bariyerZ, Mathf.PI);
             Transform kol = Bul(bar.transform, "Kol");
             if (kol)
             {
