@@ -216,8 +216,8 @@ namespace Cevirme
             modifiye = spor || System.Array.IndexOf(Oyun.MODIFIYELI, tip) >= 0 || sesSistemi ||
                 kontrol.Exists(k => k.id == "egzoz" && k.kotu && k.deger == "Abartı");
             selektorSurekli = spor;
-            gameObject.layer = 8;
-            K.Katman(gameObject, 8);
+            gameObject.layer = Sahne.ARAC_KATMANI;
+            K.Katman(gameObject, Sahne.ARAC_KATMANI);
             Color boyaRenk;
             if (siyah) boyaRenk = K.Hex(0x0B0C0E, 1);
             else if (spor) boyaRenk = new Color(0.1348f, 0.0012f, 0.0065f).gamma;
@@ -282,7 +282,7 @@ namespace Cevirme
                 farParlama.Add(pk);
                 // The pool starts 0.25 ahead of the lamp and is centred half its 7.5 length beyond
                 // that, pushed 15% further out sideways.
-                var hz = new YerIzi(model, new Vector3(f.x * 1.15f, 0.03f, f.z + 0.25f + FAR_HUZME_BOY / 2), 3, FAR_HUZME_BOY, isikRenk, "Yansima", true);
+                var hz = new YerIzi(model, new Vector3(f.x * 1.15f, 0.03f, f.z + 0.25f + FAR_HUZME_BOY / 2), FAR_HUZME_EN, FAR_HUZME_BOY, isikRenk, "Yansima", true);
                 hz.r.sharedMaterial = HavuzMalz;
                 hz.r.transform.localRotation = Quaternion.Euler(90f, 0, 0);
                 if (neKarisik) hz.r.gameObject.SetActive(false);
@@ -412,7 +412,7 @@ namespace Cevirme
             g.transform.SetParent(kok, false);
             g.transform.localPosition = yer;
             // Text is created after Kur has set layers, so it sets layer 8 itself.
-            g.layer = 8;
+            g.layer = Sahne.ARAC_KATMANI;
             var tm = g.AddComponent<TextMesh>();
             tm.font = plakaFont;
             tm.fontSize = 96;

@@ -750,7 +750,7 @@ namespace Cevirme
                 {
                     y.Ayarla(havuz * sonum);
                     var olcek = y.r.transform.localScale;
-                    olcek.y = 7.5f * (cak ? 1.2f : 1f);
+                    olcek.y = Arac.FAR_HUZME_BOY * (cak ? 1.2f : 1f);
                     y.r.transform.localScale = olcek;
                 }
                 a.Uygula();
@@ -1150,7 +1150,7 @@ namespace Cevirme
                 if (ad == "Parlama" || ad == "YerIzi" || ad == "Golge") continue;
                 var g = new GameObject("Xray");
                 g.transform.SetParent(f.transform, false);
-                g.layer = 8;
+                g.layer = Sahne.ARAC_KATMANI;
                 g.AddComponent<MeshFilter>().sharedMesh = f.sharedMesh;
                 var r = g.AddComponent<MeshRenderer>();
                 // Every submesh gets the x-ray material, so the overlay covers the whole mesh.
@@ -1383,7 +1383,7 @@ namespace Cevirme
             foreach (float dx in new[] { -0.62f, 0.62f })
                 new Parlama(c.g.transform, new Vector3(YOL.acikX + dx, 0.72f, farZ), Arac.FAR_RENK, 1.6f, 1f, true);
             Sahne.O.BlobGolge(c.g.transform, 2f, 4.7f);
-            K.Katman(c.g, 8);
+            K.Katman(c.g, Sahne.ARAC_KATMANI);
             c.g.SetActive(false);
             kovalayan = c;
         }

@@ -83,7 +83,7 @@ namespace Cevirme
             // Yol çizgileri
             Material cizgi = var.M("Cizgi");
             for (int i = 0; i < 40; i++)                    // ortadaki kesikli çizgi
-                Duzlem("Kesik", cizgi, -1.85f, 0.012f, 6f - i * 7.5f, 0.14f, 3f);
+                Duzlem("Kesik", cizgi, MY, 0.012f, 6f - i * 7.5f, 0.14f, 3f);
             Duzlem("Kenar", cizgi, 1.85f, 0.012f, -130f, 0.16f, 300f);
             Duzlem("Kenar", cizgi, MY - 3.65f, 0.012f, -130f, 0.16f, 300f);
             Duzlem("DurCizgisi", cizgi, 0f, 0.013f, -1.4f, 3.4f, 0.45f);
@@ -127,7 +127,7 @@ namespace Cevirme
             kolLamba.AddRange(IsikYuva.Bul(bar, "KolLamba"));
 
             // Koniler
-            float X = -1.85f;
+            float X = MY;
             for (int i = 0; i < 8; i++)
                 Koy(var.koni, X, -11.4f - i * 3.2f, 0f);
             for (int i = 0; i < 4; i++)
@@ -561,7 +561,7 @@ namespace Cevirme
             armatur.name = "Armatur";
             K.ColliderSil(armatur);
             armatur.transform.SetParent(kok, false);
-            armatur.transform.localPosition = new Vector3(-2.35f, 9.43f, 0f);
+            armatur.transform.localPosition = new Vector3(-LAMBA_KOL, 9.43f, 0f);
             armatur.transform.localRotation = Quaternion.Euler(0f, 0f, 4.6f);
             armatur.transform.localScale = new Vector3(0.74f, 0.09f, 0.32f);
             armatur.GetComponent<MeshRenderer>().sharedMaterial = var.M("LambaBoya");
@@ -570,7 +570,7 @@ namespace Cevirme
             cam.name = "LambaCam";
             K.ColliderSil(cam);
             cam.transform.SetParent(kok, false);
-            cam.transform.localPosition = new Vector3(-2.35f, 9.38f, 0f);
+            cam.transform.localPosition = new Vector3(-LAMBA_KOL, 9.38f, 0f);
             cam.transform.localRotation = Quaternion.Euler(-90f, 0f, 4.6f);
             cam.transform.localScale = new Vector3(0.62f, 0.24f, 1f);
             MeshRenderer camR = cam.GetComponent<MeshRenderer>();
