@@ -36,7 +36,7 @@ namespace Cevirme
         public bool sirenCaldi, kovalanan, yolVeriyor;
         public bool takip, takipBitti;
         public float takipBitis;
-        public (float a, float d)? planIste;
+        public (float z, float sure)? planIste;
         public Saha saha;
         public Yanla yanla;
         public string motorAile;

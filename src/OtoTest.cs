@@ -344,7 +344,7 @@ namespace Cevirme
             yield return KartBekle(30f);                            // sonraki kart
             yield return new WaitForSeconds(2.4f);
             if (oyun.onArac)    // bilerek yanlış karar
-            { bool ad = !oyun.onArac.temiz; oyun.Karar(ad ? "gec" : "ceza", "yayinci"); yield return new WaitForSeconds(0.3f); Cek("04_hata"); }
+            { bool gec = !oyun.onArac.temiz; oyun.Karar(gec ? "gec" : "ceza", "yayinci"); yield return new WaitForSeconds(0.3f); Cek("04_hata"); }
             yield return new WaitForSeconds(3f);
             // The counter must grow after two decisions. Otherwise the decisions had no effect.
             if (oyun.sayac <= s0) Hata("karar sayacı artmadı");
@@ -361,17 +361,17 @@ namespace Cevirme
                     ("Rose", "emre", 1, 4.5f, 2.5f), ("TikTok", "mert", 1, 4.5f, 2.5f), ("Bilinmeyen Hediye", "yeni_biri", 2, 1.2f, 3f)
                 };
                 // The fourth value is the wait before the shot and the fifth is the wait after it.
-                foreach (var (ad, k, c, enD, bas) in sira)
+                foreach (var (ad, kisi, adet, once, sonra) in sira)
                 {
                     if (ad == "Perfume") yield return KartBekle(20f);      // kart açılmadan başlatılmasın
-                    ar.TestOlay(Hediye(ad, k, c));
-                    Log("eylem " + ad + " (" + k + ")");
-                    yield return new WaitForSeconds(enD);
+                    ar.TestOlay(Hediye(ad, kisi, adet));
+                    Log("eylem " + ad + " (" + kisi + ")");
+                    yield return new WaitForSeconds(once);
                     // The file number is 10 plus the entry's index: 10 for Perfume up to 15 for
                     // the unknown gift. IndexOf returns the first equal tuple, so two identical
                     // entries would share a number.
-                    Cek($"{10 + System.Array.IndexOf(sira, (ad, k, c, enD, bas)):00}_{ad.Replace(" ", "")}");
-                    yield return new WaitForSeconds(bas);
+                    Cek($"{10 + Array.IndexOf(sira, (ad, kisi, adet, once, sonra)):00}_{ad.Replace(" ", "")}");
+                    yield return new WaitForSeconds(sonra);
                 }
                 // Finger Heart kaçak aracı getirmeli.
                 ar.TestOlay(Hediye("Finger Heart", "ceren", 1));
@@ -490,7 +490,7 @@ namespace Cevirme
             // The frame count comes from game time. For example, -video 10 gives 300 frames at 30
             // Hz, or 600 frames in a -reklam run.
             int n = Mathf.RoundToInt(sure * hz), kanal = AudioSettings.speakerMode == AudioSpeakerMode.Mono ? 1 : 2;
-            var ses = new System.Collections.Generic.List<float>();
+            var ses = new List<float>();
             bool sesVar = AudioRenderer.Start();
             for (int i = 0; i < n; i++)
             {

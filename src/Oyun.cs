@@ -1588,14 +1588,14 @@ namespace Cevirme
                 l.range = a.cakNow ? 34 : 24;
             }
         }
-        private void EgzozIsikKare(Arac a, (float, Vector3) p)
+        private void EgzozIsikKare(Arac a, (float siddet, Vector3 degdigi) p)
         {
             if (!egzozIsik) return;
-            if (p.Item1 > 0.01f)
+            if (p.siddet > 0.01f)
             {
                 egzozIsikArac = a;
-                egzozIsik.transform.position = p.Item2;
-                egzozIsik.intensity = p.Item1 * 2.4f;
+                egzozIsik.transform.position = p.degdigi;
+                egzozIsik.intensity = p.siddet * 2.4f;
                 return;
             }
             if (egzozIsikArac == a)
@@ -1622,11 +1622,11 @@ namespace Cevirme
             }
             foreach (var a in araclar)
             {
-                if (a.planIste.HasValue && a.z > a.planIste.Value.Item1)
+                if (a.planIste.HasValue && a.z > a.planIste.Value.z)
                 {
                     var pi = a.planIste.Value;
                     a.planIste = null;
-                    OlayPlan("serit", "buyuk", pi.Item2, 3f);
+                    OlayPlan("serit", "buyuk", pi.sure, 3f);
                 }
             }
             bool sis = zaman < EYLEM.sisBitis;
@@ -1922,12 +1922,12 @@ namespace Cevirme
             // Picks the plate face pointing most toward -z.
             for (int i = 0; i < a.plakaYuz.Count; i++)
             {
-                float z = tr.TransformDirection(a.plakaYuz[i].Item2).z;
+                float z = tr.TransformDirection(a.plakaYuz[i].ileri).z;
                 if (z < enAz) { enAz = z; sec = i; }
             }
             var yuz = a.plakaYuz[sec];
-            var merkez = tr.TransformPoint(yuz.Item1);
-            var normal = tr.TransformDirection(yuz.Item2);
+            var merkez = tr.TransformPoint(yuz.dunya);
+            var normal = tr.TransformDirection(yuz.ileri);
             normal.y = 0f;
             if (normal.sqrMagnitude < 0.0001f) normal = Vector3.back;
             normal.Normalize();
@@ -1937,7 +1937,7 @@ namespace Cevirme
             // Distance that makes the plate fill 72% of the width or 62% of the height, whichever
             // needs more room; width counts as at least 0.2 m. At 18° and 632:268, a 0.52 m plate
             // needs about 0.97 m.
-            float mesafe = Mathf.Max(Mathf.Max(yuz.Item3, 0.2f) / 0.72f / 2f / Mathf.Tan(yatay / 2f), yuz.Item4 / 0.62f / 2f / Mathf.Tan(dikey / 2f));
+            float mesafe = Mathf.Max(Mathf.Max(yuz.en, 0.2f) / 0.72f / 2f / Mathf.Tan(yatay / 2f), yuz.boy / 0.62f / 2f / Mathf.Tan(dikey / 2f));
             var sag = Vector3.Cross(Vector3.up, normal);
             plakaKam.transform.position = merkez + normal * mesafe + sag * 0.08f * mesafe + Vector3.up * 0.03f * mesafe;
             plakaKam.transform.rotation = Quaternion.LookRotation(merkez - plakaKam.transform.position, Vector3.up);
