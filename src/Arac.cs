@@ -213,7 +213,7 @@ namespace Cevirme
         {
             var v = Varliklar.O;
             bool spor = tip == "tofas";
-            modifiye = spor || System.Array.IndexOf(Oyun.MODIFIYELI, tip) >= 0 || sesSistemi ||
+            modifiye = spor || Array.IndexOf(Oyun.MODIFIYELI, tip) >= 0 || sesSistemi ||
                 kontrol.Exists(k => k.id == "egzoz" && k.kotu && k.deger == "Abartı");
             selektorSurekli = spor;
             gameObject.layer = Sahne.ARAC_KATMANI;
@@ -504,7 +504,7 @@ namespace Cevirme
                 pivot.localScale = Vector3.one;
                 t.SetParent(pivot, false);
                 t.localPosition = Vector3.zero;
-                this.dumenler.Add((pivot, pivot.parent.InverseTransformDirection(kok.up).normalized));
+                dumenler.Add((pivot, pivot.parent.InverseTransformDirection(kok.up).normalized));
                 // The x band reaches 3 cm toward the car's centre and 1 cm outward; the radius is
                 // half the larger of the wheel's y and z size.
                 if (!ilk) onlar.Add((pivot, b.center, Mathf.Max(b.size.y, b.size.z) / 2, b.min.x - (b.center.x > 0 ? 0.03f : 0.01f), b.max.x + (b.center.x > 0 ? 0.01f : 0.03f)));

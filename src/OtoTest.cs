@@ -258,18 +258,18 @@ namespace Cevirme
                     int bz = 0;
                     // Gövde kutusu: saydam olmayan parçaların tabandan 0,15 m yukarıda kalan köşeleri.
                     var kok = a.transform; bool ilk = true; Bounds kutu = default;
-                    foreach (var mfLs in a.GetComponentsInChildren<MeshFilter>())
+                    foreach (var mf in a.GetComponentsInChildren<MeshFilter>())
                     {
                         // Renderers without a mesh or material are skipped, and so are those with
                         // renderQueue 2500 or higher.
-                        if (!mfLs.GetComponent<MeshRenderer>() || !mfLs.sharedMesh || !mfLs.GetComponent<MeshRenderer>().sharedMaterial || mfLs.GetComponent<MeshRenderer>().sharedMaterial.renderQueue >= 2500) continue;
-                        var bb = mfLs.sharedMesh.bounds;
+                        if (!mf.GetComponent<MeshRenderer>() || !mf.sharedMesh || !mf.GetComponent<MeshRenderer>().sharedMaterial || mf.GetComponent<MeshRenderer>().sharedMaterial.renderQueue >= 2500) continue;
+                        var bb = mf.sharedMesh.bounds;
                         for (int c = 0; c < 8; c++)
                         {
                             // Bits 0, 1 and 2 of c choose min or max for x, y and z, which covers
                             // all 8 corners of the mesh bounds. Each corner is mapped into the car
                             // root's local space.
-                            Vector3 p = kok.InverseTransformPoint(mfLs.transform.TransformPoint(new Vector3((c & 1) == 0 ? bb.min.x : bb.max.x, (c & 2) == 0 ? bb.min.y : bb.max.y, (c & 4) == 0 ? bb.min.z : bb.max.z)));
+                            Vector3 p = kok.InverseTransformPoint(mf.transform.TransformPoint(new Vector3((c & 1) == 0 ? bb.min.x : bb.max.x, (c & 2) == 0 ? bb.min.y : bb.max.y, (c & 4) == 0 ? bb.min.z : bb.max.z)));
                             if (p.y < 0.15f) continue;
                             // The first corner seeds a zero-size box. A default Bounds would
                             // otherwise drag the local origin into the box.
