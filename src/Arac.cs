@@ -277,20 +277,20 @@ namespace Cevirme
                 var f = sb.farlar[i];
                 // With a single lamp, even-index lamps get zero glow and hidden road pools, so
                 // only the odd ones appear lit.
-                bool neKarisik = tekFar && i % 2 == 0;
-                var pk = new Parlama(model, f + new Vector3(0, 0, 0.14f), isikRenk, FAR_PARLAMA, neKarisik ? 0 : 1, false);
+                bool sonuk = tekFar && i % 2 == 0;
+                var pk = new Parlama(model, f + new Vector3(0, 0, 0.14f), isikRenk, FAR_PARLAMA, sonuk ? 0 : 1, false);
                 farParlama.Add(pk);
                 // The pool starts 0.25 ahead of the lamp and is centred half its 7.5 length beyond
                 // that, pushed 15% further out sideways.
                 var hz = new YerIzi(model, new Vector3(f.x * 1.15f, 0.03f, f.z + 0.25f + FAR_HUZME_BOY / 2), FAR_HUZME_EN, FAR_HUZME_BOY, isikRenk, "Yansima", true);
                 hz.r.sharedMaterial = HavuzMalz;
                 hz.r.transform.localRotation = Quaternion.Euler(90f, 0, 0);
-                if (neKarisik) hz.r.gameObject.SetActive(false);
+                if (sonuk) hz.r.gameObject.SetActive(false);
                 havuzlar.Add(hz);
                 // A 6.5-long strip starting 0.2 ahead of the lamp, hence the centre at 0.2 + 3.25.
                 var iz = new YerIzi(model, new Vector3(f.x, 0.025f, f.z + 0.2f + 3.25f), 0.42f, 6.5f, isikRenk, "Yansima", true);
                 iz.r.transform.localRotation = Quaternion.Euler(90f, 0, 0);
-                if (neKarisik) iz.r.gameObject.SetActive(false);
+                if (sonuk) iz.r.gameObject.SetActive(false);
                 izler.Add(iz);
             }
             foreach (var s in sb.stoplar)
@@ -734,7 +734,7 @@ namespace Cevirme
                     float u = v / 255f;
                     int j = 0;
                     while (j < anahtar.Length - 2 && u > anahtar[j + 1].u) j++;
-                    var kalite = Color.Lerp(anahtar[j].renk, anahtar[j + 1].renk, Mathf.Clamp01((u - anahtar[j].u) / (anahtar[j + 1].u - anahtar[j].u)));
+                    var renk = Color.Lerp(anahtar[j].renk, anahtar[j + 1].renk, Mathf.Clamp01((u - anahtar[j].u) / (anahtar[j + 1].u - anahtar[j].u)));
                     float yuk = 0.18f + 0.82f * Mathf.Sin(Mathf.Min(1f, u * 4f) * Mathf.PI / 2) * Mathf.Pow(1f - u, 0.5f);
                     float sonik = Mathf.Pow(1f - u, 1.3f);
                     for (int x = 0; x < 64; x++)
@@ -743,10 +743,10 @@ namespace Cevirme
                         // division finite.
                         float x01 = Mathf.Abs((x + 0.5f) / 64f * 2f - 1f) / Mathf.Max(0.02f, yuk);
                         float odak = Mathf.Max(0f, 1f - x01 * x01);
-                        kalite.a = odak * sonik;
+                        renk.a = odak * sonik;
                         // Rows are written bottom-up, so u = 0, the hot blue-white end, lands in
                         // the top row.
-                        px[(255 - v) * 64 + x] = kalite;
+                        px[(255 - v) * 64 + x] = renk;
                     }
                 }
                 var tex = new Texture2D(64, 256, TextureFormat.RGBA32, true) { wrapMode = TextureWrapMode.Clamp, name = "Alev" };

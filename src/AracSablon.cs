@@ -101,9 +101,9 @@ public class AracSablon
 				iz * v.z - (xz * v.x + yz * v.y + zz * v.z)).normalized;
 		if (Vector3.Dot(v, eski) < 0f) v = -v;
 		Vector3 en = eski;
-		float en_s = eskiS;
+		float enS = eskiS;
 		float vs = Yalpa(pts, v);
-		if (vs < en_s) { en = v; en_s = vs; }
+		if (vs < enS) { en = v; enS = vs; }
 		// d2 and d3 are two directions perpendicular to the axis. The axis is tilted toward them.
 		// Forward stands in when the axis is nearly vertical and the cross product with up would
 		// vanish.
@@ -123,13 +123,13 @@ public class AracSablon
 				{
 					Vector3 aday = (Quaternion.AngleAxis(ad, dir) * en).normalized;
 					float s = Yalpa(pts, aday);
-					if (s < en_s - 1e-5f) { en = aday; en_s = s; gitti = true; }
+					if (s < enS - 1e-5f) { en = aday; enS = s; gitti = true; }
 				}
 			}
 		}
 		// The refined axis is used only if it cuts the wobble below 60% of the starting axis's
 		// wobble. Otherwise the default axis stands.
-		return en_s < eskiS * 0.6f ? en : eski;
+		return enS < eskiS * 0.6f ? en : eski;
 	}
 
 	public string tip;
@@ -345,12 +345,12 @@ public class AracSablon
 					gizli.Add((y, c.Item1, c.Item2));
 				}
 				mx /= bolge.Count; my /= bolge.Count;
-				float xs = float.MaxValue; // ortaya yakın noktaların en geri z'si
+				float arkaZ = float.MaxValue; // ortaya yakın noktaların en geri z'si
 				foreach (Vector3 p in mem)
-					if (new Vector2(p.x - mx, p.y - my).magnitude < 0.07f) xs = Mathf.Min(xs, p.z);
-				if (xs == float.MaxValue) foreach (Vector3 p in mem) xs = Mathf.Min(xs, p.z);
+					if (new Vector2(p.x - mx, p.y - my).magnitude < 0.07f) arkaZ = Mathf.Min(arkaZ, p.z);
+				if (arkaZ == float.MaxValue) foreach (Vector3 p in mem) arkaZ = Mathf.Min(arkaZ, p.z);
 				// w is 0 for the largest region on a side and 1 for the optional second one.
-				s.stoplar.Add(new Vector4(mx, my, xs, i));
+				s.stoplar.Add(new Vector4(mx, my, arkaZ, i));
 			}
 		}
 		if (s.stoplar.Count == 0) return;
@@ -472,12 +472,12 @@ public class AracSablon
 			// If the sorted heights have a gap above 4 cm, only the points above the largest gap
 			// are kept.
 			List<Vector3> f = bosluk > 0.04f ? grup.FindAll(p => p.y > esik) : grup;
-			float kenarX = float.MaxValue, uzak = float.MinValue, alt = float.MaxValue, ust = float.MinValue, az = float.MinValue;
+			float solX = float.MaxValue, sagX = float.MinValue, alt = float.MaxValue, ust = float.MinValue, onZ = float.MinValue;
 			foreach (Vector3 p in f)
-			{ kenarX = Mathf.Min(kenarX, p.x); uzak = Mathf.Max(uzak, p.x); alt = Mathf.Min(alt, p.y); ust = Mathf.Max(ust, p.y); az = Mathf.Max(az, p.z); }
+			{ solX = Mathf.Min(solX, p.x); sagX = Mathf.Max(sagX, p.x); alt = Mathf.Min(alt, p.y); ust = Mathf.Max(ust, p.y); onZ = Mathf.Max(onZ, p.z); }
 			// The outer end is the one farther from the panel centre.
-			bool solda = Mathf.Abs(kenarX - cx) > Mathf.Abs(uzak - cx);
-			float d0 = solda ? kenarX : uzak, d1 = solda ? uzak : kenarX;
+			bool solda = Mathf.Abs(solX - cx) > Mathf.Abs(sagX - cx);
+			float d0 = solda ? solX : sagX, d1 = solda ? sagX : solX;
 			// Dış uçtan panel boyunun %33'ü içeride.
 			float xs = d0 + (d1 - d0) * 0.33f;
 			// Points within 6 cm of that x set the height midpoint and the front-most z.
@@ -488,7 +488,7 @@ public class AracSablon
 				foreach (Vector3 p in hiza) { hAlt = Mathf.Min(hAlt, p.y); hUst = Mathf.Max(hUst, p.y); hz = Mathf.Max(hz, p.z); }
 				sonuc.Add(new Vector3(xs, (hAlt + hUst) / 2f, hz));
 			}
-			else sonuc.Add(new Vector3(xs, (alt + ust) / 2f, az));
+			else sonuc.Add(new Vector3(xs, (alt + ust) / 2f, onZ));
 		}
 		return sonuc;
 	}

@@ -66,22 +66,22 @@ namespace Cevirme
         {
             // O is set first, before anything else in setup runs.
             O = this;
-            Varliklar var = Varliklar.O;
-            asfalt = var.M("Asfalt");
-            asfaltIslak = var.M("AsfaltIslak");
-            beton = var.M("Beton");
-            lambaCam = var.M("LambaCam");
-            gok = var.M("Gok");
+            Varliklar v = Varliklar.O;
+            asfalt = v.M("Asfalt");
+            asfaltIslak = v.M("AsfaltIslak");
+            beton = v.M("Beton");
+            lambaCam = v.M("LambaCam");
+            gok = v.M("Gok");
 
             // Yol
             const float MY = -1.85f;
             Duzlem("Yol", asfalt, -1.825f, 0f, -130f, 9.15f, 300f);
             Duzlem("Apron", beton, 8.75f, 0.01f, -6f, 12f, 30f);
-            Duzlem("Zemin", var.M("Toprak"), 0f, -0.02f, 0f, 800f, 800f);
+            Duzlem("Zemin", v.M("Toprak"), 0f, -0.02f, 0f, 800f, 800f);
             Duzlem("KarsiYol", asfalt, -13.2f, 0.003f, -130f, 9f, 300f);
 
             // Yol çizgileri
-            Material cizgi = var.M("Cizgi");
+            Material cizgi = v.M("Cizgi");
             for (int i = 0; i < 40; i++)                    // ortadaki kesikli çizgi
                 Duzlem("Kesik", cizgi, MY, 0.012f, 6f - i * 7.5f, 0.14f, 3f);
             Duzlem("Kenar", cizgi, 1.85f, 0.012f, -130f, 0.16f, 300f);
@@ -89,7 +89,7 @@ namespace Cevirme
             Duzlem("DurCizgisi", cizgi, 0f, 0.013f, -1.4f, 3.4f, 0.45f);
 
             // Bariyer — kol menteşesinin çevresinde döner
-            GameObject bar = Koy(var.bariyer, 2.4f, YOL.bariyerZ, Mathf.PI);
+            GameObject bar = Koy(v.bariyer, 2.4f, YOL.bariyerZ, Mathf.PI);
             Transform kol = Bul(bar.transform, "Kol");
             if (kol)
             {
@@ -129,16 +129,16 @@ namespace Cevirme
             // Koniler
             float X = MY;
             for (int i = 0; i < 8; i++)
-                Koy(var.koni, X, -11.4f - i * 3.2f, 0f);
+                Koy(v.koni, X, -11.4f - i * 3.2f, 0f);
             for (int i = 0; i < 4; i++)
-                Koy(var.koni, 2.35f, 2.2f + i * 2.6f, 0f);
+                Koy(v.koni, 2.35f, 2.2f + i * 2.6f, 0f);
 
             // Uyarı dubaları
             float[,] dizi = {{X, -10.1f}, {X, -16f}, {X, -26f}, {2.45f, -6f}};
             for (int i = 0; i < 4; i++)
             {
                 float dx = dizi[i, 0], dz = dizi[i, 1];
-                List<IsikYuva> y = IsikYuva.Bul(Koy(var.duba, dx, dz, 0f), "Uyari");
+                List<IsikYuva> y = IsikYuva.Bul(Koy(v.duba, dx, dz, 0f), "Uyari");
                 Parlama b = new Parlama(transform, K.W(dx, 1.12f, dz),
                     K.Hex(0xFFA020), 1.1f, 1f, true);
                 dubalar.Add((y, b, i * 0.37f));
@@ -146,7 +146,7 @@ namespace Cevirme
             }
 
             // Kulube
-            GameObject kulube = Koy(var.kulube, 3.85f, -10.5f, -0.45f);
+            GameObject kulube = Koy(v.kulube, 3.85f, -10.5f, -0.45f);
             K.Golge(kulube, true, true);
 
             KKImza(kulube);
@@ -160,14 +160,14 @@ namespace Cevirme
             {
                 float dx = new[] { 2.85f, -6.30f }[i], dz = new[] { -5.6f, 2.5f }[i];
                 float dry = new[] { -2f, 2.6f }[i];
-                Koy(var.direk, dx, dz, dry);
+                Koy(v.direk, dx, dz, dry);
                 Vector3 ucU = new Vector3(0.22f * Mathf.Sin(dry) + dx, 6.75f, 0.22f * Mathf.Cos(dry) + dz);
                 new Parlama(transform, K.W(ucU), Color.white, 2.6f, 0.9f, true);
             }
 
             // Polis
             polisAracWeb = new Vector3(4.15f, 0f, -17.5f);
-            polisArac = Koy(var.polisArac, polisAracWeb.x, polisAracWeb.z, Mathf.PI - 0.3f);
+            polisArac = Koy(v.polisArac, polisAracWeb.x, polisAracWeb.z, Mathf.PI - 0.3f);
             K.Golge(polisArac, true, true);
             BlobGolge(polisArac.transform, 2.0f, 4.7f);
             polisIsikK = IsikYuva.Bul(polisArac, "Isik_K");
@@ -195,7 +195,7 @@ namespace Cevirme
                 1.6f, 9f, K.Hex(0x2050FF), "Yansima", false);
 
             // Çekici
-            cekici = Koy(var.cekici, -6.9f, -21f, Mathf.PI + 0.06f);
+            cekici = Koy(v.cekici, -6.9f, -21f, Mathf.PI + 0.06f);
             K.Golge(cekici, true, true);
             Bounds cb = Sinir(cekici);
             BlobGolge(cekici.transform, Mathf.Min(cb.size.x, cb.size.z) + 0.3f,
@@ -209,7 +209,7 @@ namespace Cevirme
             }
 
             // --- Refüj: beton bariyer dizisi ---
-            GameObject beton_bar = UnityEngine.Object.Instantiate(var.betonBariyer);
+            GameObject beton_bar = UnityEngine.Object.Instantiate(v.betonBariyer);
             Bounds bab = Sinir(beton_bar);
             UnityEngine.Object.Destroy(beton_bar);
             bool uzunX = bab.size.x > bab.size.z;
@@ -221,7 +221,7 @@ namespace Cevirme
             refuj.SetParent(transform);
             // Pieces are laid from z 14 while z stays above -150.
             for (float z = 14f; z > -150f; z -= bpitch)
-                K.Golge(UnityEngine.Object.Instantiate(var.betonBariyer,
+                K.Golge(UnityEngine.Object.Instantiate(v.betonBariyer,
                     K.W(-8.2f, 0f, z), Quaternion.Euler(0f, uzunX ? 90f : 0f, 0f), refuj),
                     true, true);
 
@@ -247,11 +247,11 @@ namespace Cevirme
             }
 
             // Trafo
-            Koy(var.trafo, 7.55f, -3.5f, -Mathf.PI / 2);
+            Koy(v.trafo, 7.55f, -3.5f, -Mathf.PI / 2);
 
             // Harita — kavşağın etrafını saran arazi
-            if (var.harita) {
-                GameObject har = UnityEngine.Object.Instantiate(var.harita, Vector3.zero, Quaternion.identity, gameObject.transform);
+            if (v.harita) {
+                GameObject har = UnityEngine.Object.Instantiate(v.harita, Vector3.zero, Quaternion.identity, gameObject.transform);
                 har.name = "Harita";
                 K.Golge(har, false, true);
                 foreach (Renderer rh in har.GetComponentsInChildren<Renderer>()) {
@@ -542,7 +542,7 @@ namespace Cevirme
 
         void YolLambasi(float x, float z, float y = 0f, bool ters = false)
         {
-            Varliklar var = Varliklar.O;
+            Varliklar v = Varliklar.O;
             Transform kok = new GameObject("YolLambasi").transform;
             kok.SetParent(transform);
             kok.position = K.W(x, y, z);
@@ -550,12 +550,12 @@ namespace Cevirme
 
             // These meshes are static and shared by every lamp.
             if (!koni) koni = KoniMesh(20, 0.92f);
-            Parca(kok, koni, var.M("LambaBeton"), new Vector3(0f, 0f, 0f), new Vector3(0.54f, 0.3f, 0.54f));
-            Parca(kok, koni, var.M("Galvaniz"), new Vector3(0f, 0.3f, 0f), new Vector3(0.34f, 0.04f, 0.34f));
-            Parca(kok, koni, var.M("Galvaniz"), new Vector3(0f, 0.34f, 0f), new Vector3(0.23f, 0.55f, 0.23f));
-            Parca(kok, KoniMesh(20, 0.6f), var.M("Galvaniz"), new Vector3(0f, 0.85f, 0f), new Vector3(0.2f, 8.15f, 0.2f));
+            Parca(kok, koni, v.M("LambaBeton"), new Vector3(0f, 0f, 0f), new Vector3(0.54f, 0.3f, 0.54f));
+            Parca(kok, koni, v.M("Galvaniz"), new Vector3(0f, 0.3f, 0f), new Vector3(0.34f, 0.04f, 0.34f));
+            Parca(kok, koni, v.M("Galvaniz"), new Vector3(0f, 0.34f, 0f), new Vector3(0.23f, 0.55f, 0.23f));
+            Parca(kok, KoniMesh(20, 0.6f), v.M("Galvaniz"), new Vector3(0f, 0.85f, 0f), new Vector3(0.2f, 8.15f, 0.2f));
             if (!boru) boru = BoruMesh();
-            Parca(kok, boru, var.M("Galvaniz"), Vector3.zero, Vector3.one);
+            Parca(kok, boru, v.M("Galvaniz"), Vector3.zero, Vector3.one);
 
             GameObject armatur = GameObject.CreatePrimitive(PrimitiveType.Cube);
             armatur.name = "Armatur";
@@ -564,7 +564,7 @@ namespace Cevirme
             armatur.transform.localPosition = new Vector3(-LAMBA_KOL, 9.43f, 0f);
             armatur.transform.localRotation = Quaternion.Euler(0f, 0f, 4.6f);
             armatur.transform.localScale = new Vector3(0.74f, 0.09f, 0.32f);
-            armatur.GetComponent<MeshRenderer>().sharedMaterial = var.M("LambaBoya");
+            armatur.GetComponent<MeshRenderer>().sharedMaterial = v.M("LambaBoya");
 
             GameObject cam = GameObject.CreatePrimitive(PrimitiveType.Quad);
             cam.name = "LambaCam";

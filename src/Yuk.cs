@@ -92,8 +92,8 @@ namespace Cevirme
             // The watermelon load returns early and never gets straps.
             if (a.ozel != null && a.ozel.ad == "karpuz") { Karpuz(a, kok, k); return; }
 
-            bool burKismi = a.yukFazla == true || a.yukBagsiz.HasValue || a.ozel?.ad == "tasinma";
-            if (!burKismi)
+            bool yigin = a.yukFazla == true || a.yukBagsiz.HasValue || a.ozel?.ad == "tasinma";
+            if (!yigin)
             {
                 // A plain load is left empty 35% of the time.
                 if (R() < 0.35f) return;
@@ -102,8 +102,8 @@ namespace Cevirme
                 if (R() < 0.5f) Koy(kok, "koli", 0.25f, k.taban, 1.05f, 0.3f, 0f);
                 return;
             }
-            bool belirce = a.yukBagsiz == true;
-            int sira = a.yukFazla == true || a.ozel?.ad == "tasinma" || belirce ? 5 : 3;
+            bool bagsiz = a.yukBagsiz == true;
+            int sira = a.yukFazla == true || a.ozel?.ad == "tasinma" || bagsiz ? 5 : 3;
             string[] turler = a.ozel?.ad == "tasinma"
                 ? new string[] { "koli", "koli", "koli", "bavul" }
                 : new string[] { "sandik", "kasa", "koli" };
@@ -119,10 +119,10 @@ namespace Cevirme
                     // On a moving load, the right-hand top slot always holds luggage.
                     string t = i == sira - 1 && a.ozel?.ad == "tasinma" && yerler[j, 0] > 0f ? "bavul" : Sec(turler);
                     float ey = Koy(kok, t,
-                        yerler[j, 0] + (belirce ? oynak() * 0.25f : 0f), yData,
-                        yerler[j, 1] + (belirce ? oynak() * 0.30f : 0f),
-                        belirce ? oynak() * 2f : oynak() * 0.15f,
-                        belirce && i == sira - 1 ? oynak() * 0.70f : 0f);
+                        yerler[j, 0] + (bagsiz ? oynak() * 0.25f : 0f), yData,
+                        yerler[j, 1] + (bagsiz ? oynak() * 0.30f : 0f),
+                        bagsiz ? oynak() * 2f : oynak() * 0.15f,
+                        bagsiz && i == sira - 1 ? oynak() * 0.70f : 0f);
                     l = Mathf.Max(l, ey);
                 }
                 // The next layer starts at 96% of the tallest item. A tallest item of 0.5 raises
@@ -132,7 +132,7 @@ namespace Cevirme
 
             // A null yukBagsiz or yukFazla does not count here. Only an explicit false adds
             // straps.
-            if (a.yukBagsiz == false || (a.ozel?.ad == "tasinma" && !belirce) || a.yukFazla == false)
+            if (a.yukBagsiz == false || (a.ozel?.ad == "tasinma" && !bagsiz) || a.yukFazla == false)
                 Spanzet(kok, yData, k.taban);
         }
 
@@ -162,7 +162,7 @@ namespace Cevirme
 
         private static void Karpuz(Arac a, Transform kok, Kasa k)
         {
-            bool belKasa = a.yukFazla == true;
+            bool fazla = a.yukFazla == true;
             if (!karpuzMesh)
             {
                 GameObject p = GameObject.CreatePrimitive(PrimitiveType.Sphere);
@@ -180,7 +180,7 @@ namespace Cevirme
                     // 1 at the centre, falling to 0 at the elliptic edge. kat is 1 to 4, or 1 to 7
                     // with yukFazla.
                     float p = 1f - Mathf.Min(1f, Mathf.Sqrt(x / 0.6f * (x / 0.6f) + (z - zOrta) / zYari * ((z - zOrta) / zYari)));
-                    int kat = 1 + Mathf.RoundToInt(p * (belKasa ? 6.5f : 3.5f));
+                    int kat = 1 + Mathf.RoundToInt(p * (fazla ? 6.5f : 3.5f));
                     for (int j = 0; j < kat; j++)
                     {
                         Vector3 yer = new Vector3(
