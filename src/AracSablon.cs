@@ -190,14 +190,13 @@ public class AracSablon
 				if (!mtl[i] || mtl[i].name != "Far") continue;
 				Matrix4x4 mx = a.worldToLocalMatrix * mf.transform.localToWorldMatrix;
 				List<Vector3> dm = new List<Vector3>();
-				Bounds b;
 				if (msh.isReadable)
 				{
 					Vector3[] vs = msh.vertices;
 					foreach (int k in new HashSet<int>(msh.GetTriangles(i))) dm.Add(mx.MultiplyPoint3x4(vs[k]));
 				}
 				if (dm.Count == 0) continue;
-				b = new Bounds(dm[0], Vector3.zero);
+				Bounds b = new Bounds(dm[0], Vector3.zero);
 				foreach (Vector3 p in dm) b.Encapsulate(p);
 				// A panel narrower than 0.6 counts as one lamp, placed at its centre on the
 				// front-most z.

@@ -395,9 +395,7 @@ namespace Cevirme
             // is subscribed only once.
             if (!imzaMalz)
             {
-                Material yeni = new Material(Varliklar.O.M("Yazi"));
-                yeni.name = "KKImza";
-                imzaMalz = yeni;
+                imzaMalz = new Material(Varliklar.O.M("Yazi")) { name = "KKImza" };
                 imzaMalz.mainTexture = imzaFont.material.mainTexture;
                 imzaMalz.SetFloat("_Parlak", 1.7f);
                 // A rebuilt font atlas can replace the texture, so the material is repointed to
@@ -761,11 +759,10 @@ namespace Cevirme
                     bariyerAci * Mathf.Rad2Deg * kolYon, Vector3.forward) * kolTaban;
 
             // Polis ışıkları — kırmızı ve mavi çift çakar
-            float t = zaman;
             // Before sirenBitis the cycle runs 2.2 times per second (about 0.45 s); after that it
             // slows to 1 s. Red flashes twice early in each cycle and blue twice half a cycle
             // later, so the two never light at once.
-            float k = zaman < sirenBitis ? t * 2.2f % 1f : t % 1f;
+            float k = zaman < sirenBitis ? zaman * 2.2f % 1f : zaman % 1f;
             float kirmizi = (k < 0.07f || (k > 0.14f && k < 0.21f)) ? 1f : 0f;
             float mavi = (k > 0.5f && k < 0.57f || k > 0.64f && k < 0.71f) ? 1f : 0f;
 
@@ -787,18 +784,18 @@ namespace Cevirme
             {
                 // Each cone uses its phase offset (0, 0.37, 0.74, 1.11 s) on a 1.2 s cycle: full
                 // for 0.5 s, then 0.08.
-                float f = (t + d.f) % 1.2f < 0.5f ? 1f : 0.08f;
+                float f = (zaman + d.f) % 1.2f < 0.5f ? 1f : 0.08f;
                 foreach (IsikYuva y in d.yuva) y.Guc(6f * f);
                 d.benek.Ayarla(f, 1f);
             }
 
             // The negative half of the sine is clipped, so the tow light pulses about every 0.9 s
             // and stays at base level for half of it.
-            float el = Mathf.Max(0f, Mathf.Sin(t * 7f));
+            float el = Mathf.Max(0f, Mathf.Sin(zaman * 7f));
             foreach (IsikYuva y in cekiciIsik) y.Guc(2 + el * 8f);
             cekiciPar.Ayarla(0.2f + el * 0.8f, 1f);
             // Arm lamps alternate every 0.4 s between 8 and 1.
-            foreach (IsikYuva y in kolLamba) y.Guc(t % 0.8f < 0.4f ? 8f : 1f);
+            foreach (IsikYuva y in kolLamba) y.Guc(zaman % 0.8f < 0.4f ? 8f : 1f);
 
             // Yağmur kamerayı izler
             if (yagmur && tarz.yagmur)
@@ -815,8 +812,7 @@ namespace Cevirme
         public void TarzUygula(string ad, Camera kam)
         {
             // The style is stored on the field so that Kare and SisTaban read the new values.
-            Tarz tarz = Tarz.Bul(ad);
-            this.tarz = tarz;
+            tarz = Tarz.Bul(ad);
 
             RenderSettings.fogColor = tarz.sis;
             RenderSettings.fogDensity = tarz.sisYog;

@@ -63,7 +63,7 @@ namespace Cevirme
         {
             // An unknown or missing type places nothing and returns 0, so it adds no height to a
             // layer.
-            E e; if (!esya.TryGetValue(tur, out e)) return 0f;
+            if (!esya.TryGetValue(tur, out E e)) return 0f;
             Transform kok2 = new GameObject(tur).transform;
             kok2.SetParent(kok, false);
             // Bed positions run along local -z. ry and rz are in radians.
@@ -85,8 +85,7 @@ namespace Cevirme
         {
             // Yields values in [-0.25, 0.25).
             float oynak() { return (R() - 0.5f) * 0.5f; }
-            Kasa k;
-            if (!KASALAR.TryGetValue(a.tip, out k)) return;
+            if (!KASALAR.TryGetValue(a.tip, out Kasa k)) return;
             aktif = k; Hazirla();
             Transform kok = a.fbx;
             // The watermelon load returns early and never gets straps.
