@@ -456,7 +456,7 @@ namespace Cevirme
             Destroy(a.gameObject);
         }
         private IEnumerable<Arac> Kuyruk() => araclar.Where(a => a.durum == "kuyruk" || a.durum == "kontrol");
-        private int KUYRUK_EN => 12;
+        private const int KUYRUK_EN = 12;
         private Arac KuyrugaEkle(KKKisi kisi)
         {
             var a = AracYap(kisi);
@@ -1963,6 +1963,10 @@ namespace Cevirme
             }
             public bool Istek(string tur, float t)
             {
+                // Rules for a cut request. A request of the same or lower priority is refused
+                // within 2.5 s of the last cut. "hediye" needs 6 s since the last accepted
+                // request and "yeni" needs 12 s. Below priority 3, a request is refused once
+                // 11 or more cuts fall in the last 60 s, since KesmeDk + 2 > 12.
                 float onc = ONC.TryGetValue(tur, out var o) ? o : 1f;
                 float gecen = t - planBas;
                 if (onc <= planOncelik && gecen < 2.5f) return false;
@@ -2020,10 +2024,6 @@ namespace Cevirme
                 if (!an || !ad.TryGetValue(k, out var klip)) return;
                 if (simdiki != k)
                 {
-                    // Rules for a cut request. A request of the same or lower priority is refused
-                    // within 2.5 s of the last cut. "hediye" needs 6 s since the last accepted
-                    // request and "yeni" needs 12 s. Below priority 3, a request is refused once
-                    // 11 or more cuts fall in the last 60 s, since KesmeDk + 2 > 12.
                     an.CrossFade(klip, 0.3f);
                     simdiki = k;
                 }
