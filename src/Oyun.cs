@@ -868,7 +868,7 @@ namespace Cevirme
         private void PolisKur()
         {
             if (!Varliklar.O.polis) return;
-            polis = PolisYap(new Vector3(1.75f, 0f, -2.75f), -1.8207964f);
+            polis = PolisYap(new Vector3(1.75f, 0f, -2.75f), -Mathf.PI / 2 - 0.25f);
             polisAnim = new PolisAnim(polis);
         }
         private GameObject PolisYap(Vector3 web, float ry)
@@ -1206,7 +1206,7 @@ namespace Cevirme
         {
             if (!memur2 && Varliklar.O.polis)
             {
-                memur2 = PolisYap(new Vector3(2.55f, 0f, -5.4f), -1.4207964f);
+                memur2 = PolisYap(new Vector3(2.55f, 0f, -5.4f), -Mathf.PI / 2 + 0.15f);
                 memur2.name = "Memur2";
                 memur2Anim = new PolisAnim(memur2);
                 memur2.SetActive(false);
@@ -1537,7 +1537,7 @@ namespace Cevirme
                 l.type = LightType.Spot;
                 l.color = Arac.FAR_RENK;
                 l.range = 24f;
-                l.spotAngle = 55.00395f;
+                l.spotAngle = 0.48f * 2f * Mathf.Rad2Deg;
                 l.innerSpotAngle = l.spotAngle * 0.3f;
                 l.intensity = 0f;
                 l.shadows = LightShadows.None;

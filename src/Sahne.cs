@@ -842,7 +842,7 @@ namespace Cevirme
             RenderSettings.reflectionIntensity = tarz.ortam * 1.15f * OtoTest.F("-yansima", 1f);
 
             // Ortam ışığı
-            float ortam = 0.17825353f * OtoTest.F("-ortamisik", 1f);
+            float ortam = 0.56f / Mathf.PI * OtoTest.F("-ortamisik", 1f);
             // Sky ambient drops to 85 % without rain.
             RenderSettings.ambientSkyColor = K.Carp(K.Hex(0x23304F), ortam * (tarz.yagmur ? 1f : 0.85f));
             RenderSettings.ambientEquatorColor = K.Carp(tarz.sis, ortam * 1.4f);
