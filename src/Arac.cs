@@ -252,7 +252,7 @@ namespace Cevirme
                 r.GetPropertyBlock(mpb, s);
                 if (spor)
                 {
-                    mpb.SetColor("_BaseColor", K.Hex(0x8FD0FF, 1));
+                    mpb.SetColor("_BaseColor", MOD_RENK);
                     mpb.SetFloat("_FarDesen", 0);
                     farEmis = K.Hex(0x2F8FFF, 1) * farGuc * 1.6f;
                 }

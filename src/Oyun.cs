@@ -294,7 +294,7 @@ namespace Cevirme
             var profil = Varliklar.O ? Varliklar.O.sonIslem : null;
             if (!profil) return;
             if (profil.TryGet<ColorAdjustments>(out var renk))
-            { renk.postExposure.Override(OtoTest.F("-pozlama", Oyun.POZLAMA)); renk.contrast.Override(0); renk.saturation.Override(0); }
+            { renk.postExposure.Override(OtoTest.F("-pozlama", POZLAMA)); renk.contrast.Override(0); renk.saturation.Override(0); }
             if (profil.TryGet<Bloom>(out var bloom))
             { var b = OtoTest.F("-bloom", 0); bloom.active = b > 0; bloom.intensity.Override(b); }
             if (profil.TryGet<Vignette>(out var vig)) vig.active = false;
