@@ -51,7 +51,7 @@ namespace Cevirme.Tests
             string bariyer = null;
             Application.LogCallback dinle = (m, iz, tur) => { if (m.StartsWith("DRAVOLIN bariyer")) bariyer = m; };
             Application.logMessageReceived += dinle;
-            try { EngineLoop.Sifirla(); Ornek.OrnekSahne.Kur(); EngineLoop.SahneYuklendi(typeof(Oyun).Assembly); }
+            try { SahneYukle(); }
             finally { Application.logMessageReceived -= dinle; }
             Assert.StartsWith("DRAVOLIN bariyer: dolap üstü 1.10 m", bariyer);
         }
@@ -159,9 +159,7 @@ namespace Cevirme.Tests
                 } while (s.deger() != s.sira[^1]);
             }
             // Yeni açılış saklananları okur.
-            EngineLoop.Sifirla();
-            Ornek.OrnekSahne.Kur();
-            EngineLoop.SahneYuklendi(typeof(Oyun).Assembly);
+            SahneYukle();
             var o = Oyun.Ornek;
             var okunan = (o.Tarz, o.KartAyar, o.Yardimci);
             foreach (var (k, d) in new[] { ("cn_tarz", "yagmur"), ("cn_kart", "oku"), ("cn_yardimci", "kapali") }) PlayerPrefs.SetString(k, d);

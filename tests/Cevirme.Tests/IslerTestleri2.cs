@@ -191,9 +191,7 @@ namespace Cevirme.Tests
             p.TryGet<ColorAdjustments>(out var renk); p.TryGet<Bloom>(out var bloom);
             p.TryGet<Vignette>(out var vinyet); p.TryGet<FilmGrain>(out var gren);
             renk.postExposure.value = 3f; renk.contrast.value = 50f; bloom.active = vinyet.active = gren.active = true; bloom.intensity.value = 5f;
-            EngineLoop.Sifirla();
-            Ornek.OrnekSahne.Kur();
-            EngineLoop.SahneYuklendi(typeof(Oyun).Assembly);
+            SahneYukle();
             Assert.Equal(Oyun.POZLAMA, renk.postExposure.value);
             Assert.True(renk.postExposure.overrideState);
             Assert.Equal(0f, renk.contrast.value);

@@ -35,10 +35,16 @@ namespace Cevirme.Tests
 
         protected OyunKurulu()
         {
+            SahneYukle();
+            oyun = Oyun.Ornek;
+        }
+
+        /// <summary>Sahneyi ornek'in kurduğu gibi baştan yükler; Unity oyunu sahne yüklenince başlatır.</summary>
+        protected static void SahneYukle()
+        {
             EngineLoop.Sifirla();
             Ornek.OrnekSahne.Kur();
             EngineLoop.SahneYuklendi(typeof(Oyun).Assembly);
-            oyun = Oyun.Ornek;
         }
 
         /// <summary>Oyun saatiyle sn saniye kare ilerletir.</summary>
